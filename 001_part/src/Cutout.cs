@@ -1,0 +1,34 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Cutout : MonoBehaviour
+{
+    public bool shouldShow = true;
+    public float Speed = 2f;
+    public int requiredPlayers = 1;
+    [NonSerialized]
+    public static int playersFinished;
+    private float amount;
+    [NonSerialized]
+    public static float lastTime;
+
+    public virtual void Update()
+    {
+        Cutout cutout = this;
+        float num1 = this.amount;
+        int num2;
+        if (this.shouldShow)
+            num2 = 0;
+        else
+            num2 = 1;
+        cutout.amount = Mathf.MoveTowards(num1, (float) num2, Time.deltaTime * this.Speed);
+        this.renderer.material.SetFloat("_Cutoff", Mathf.Clamp01(this.amount - 0.1f));
+        if (Cutout.playersFinished != this.requiredPlayers || Time.time <= Cutout.lastTime + 1f || this.shouldShow)
+            return;
+        Cutout.playersFinished = 0;
+        GameManager.Instance().FinishedLevel();
+    }
+
+    public virtual void SetLastTime(float i) => Cutout.lastTime = i;
+}
