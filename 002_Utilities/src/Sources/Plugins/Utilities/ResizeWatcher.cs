@@ -25,6 +25,11 @@ public class ResizeWatcher : MonoBehaviour
         fullScreen = Screen.fullScreen;
     }
 
+    public void AddResizeDelegate(OnScreenResized resized)
+    {
+        resizeDelegates.Add(resized);
+    }
+
     void Update()
     {
         if (screenWidth != Screen.width || screenHeight != Screen.height || fullScreen != Screen.fullScreen)
