@@ -154,7 +154,7 @@ public class GameTests
         var player = Player;
         Play(5, -1, () => player != Player);
         Assert.Same(game.Sounds[0], game.GetComponent<AudioSource>().played.Single());
-        Assert.Equal("Level2", Application.loadedLevelName);
+        Assert.True(Application.loadedLevelName == "Level2" && player != Player);
     }
 
     [Fact]
