@@ -82,7 +82,7 @@ public static class Scenes
         watcher.resizeMessageReceivers = new[] { camera };
         watcher.AddResizeDelegate((width, height, fullscreen) => Console.WriteLine($"resolution applied: {width}x{height}{(fullscreen ? " fullscreen" : "")}"));
         Put("Ground", 4, -0.5f, 22, 1);
-        var player = Put("Player", 0, 0.5f, tag: "Player", layer: 2);
+        var player = Put("Player", 0, 0.5f, tag: "Player", layer: 2); // Ignore Raycast: line checks pass it
         player.AddComponent<CharacterController>();
         player.AddComponent<PlayerController>().layerMask = 1 << 8;
         Put("Spikes", -4, 0.5f, 1, 1, "Spikes", trigger: true);
