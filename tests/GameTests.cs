@@ -15,7 +15,6 @@ public class GameTests
     static void Open(int level)
     {
         PlayerPrefs.DeleteAll();
-        Cutout.playersFinished = 0;
         (Screen.width, Screen.height, Screen.fullScreen) = (800, 600, false);
         Screen.currentResolution = new Resolution { width = 1920, height = 1080 };
         Engine.Start(Scenes.Names, Scenes.LayOut, level);
@@ -144,6 +143,10 @@ public class GameTests
         Assert.True(cutout.shouldShow);
         Play(2);
         Assert.Equal(("Level1", 0f), (Application.loadedLevelName, cutout.renderer.material.GetFloat("_Cutoff")));
+        Play(10, 1, () => !cutout.shouldShow);
+        Click(Engine.Drawn.Single(d => d.texture == GameManager.Instance().PauseTexture).rect);
+        Play(10, 1);
+        Assert.Equal("Level2", Application.loadedLevelName);
     }
 
     [Fact]

@@ -13,6 +13,8 @@ public class Cutout : MonoBehaviour
     [NonSerialized]
     public static float lastTime;
 
+    public virtual void Awake() => Cutout.playersFinished = 0;
+
     public virtual void Update()
     {
         Cutout cutout = this;
