@@ -1,4 +1,3 @@
-using Boo.Lang.Runtime;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -78,7 +77,7 @@ public class GameManager : MonoBehaviour
     {
         PlayerPrefs.SetInt(Application.loadedLevelName, 1);
         if (Application.loadedLevelName != "Level10")
-            Application.LoadLevel(RuntimeServices.op_Addition("Level", (Application.loadedLevel + 1).ToString()));
+            Application.LoadLevel("Level" + (Application.loadedLevel + 1));
         else
             Application.LoadLevel("LevelSelection");
     }

@@ -1,4 +1,3 @@
-using Boo.Lang.Runtime;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,7 +18,7 @@ public class LevelSelectManager : MonoBehaviour
         {
             bool[] completedLevels = this.completedLevels;
             int num1 = index - 1;
-            int num2 = PlayerPrefs.GetInt(RuntimeServices.op_Addition("Level", index.ToString())) == 1 ? 1 : 0;
+            int num2 = PlayerPrefs.GetInt("Level" + index) == 1 ? 1 : 0;
             completedLevels[num1] = num2 != 0;
         }
     }
@@ -35,7 +34,7 @@ public class LevelSelectManager : MonoBehaviour
         for (int index = 0; index < 10; ++index)
         {
             if (GUI.Button(new Rect((float) (Screen.width / 2 - width / 2 - 2 * (width + num1) + (width + num1) * (index % 5)), (float) (num2 + index / 5 * (width + num1)), (float) width, (float) width), (Texture) this.ImageList[index + (!this.completedLevels[index] ? 0 : 10)], GUI.skin.GetStyle("Invisible")))
-                Application.LoadLevel(RuntimeServices.op_Addition("Level", (index + 1).ToString()));
+                Application.LoadLevel("Level" + (index + 1));
         }
         GUI.DrawTexture(new Rect((float) (Screen.width / 2 - width / 2 - 2 * (width + num1)), (float) num2 - (float) num1 - 0.6f * (float) width, (float) (width * 2 + num1), (float) width * 0.6f), (Texture) this.ImageList[20]);
     }
