@@ -35,17 +35,8 @@ public class ChaosBlock : MonoBehaviour
 
     public virtual void Update()
     {
-        ChaosBlock chaosBlock = this;
-        bool flag1;
-        if ((double) Mathf.Abs(this.player.position.x - this.defaultPosition.x) < (double) this.MaximumTriggerDistance.x)
-        {
-            flag1 = (double) Mathf.Abs(this.player.position.y - this.defaultPosition.y) < (double) this.MaximumTriggerDistance.y;
-        }
-        else
-        {
-            flag1 = false;
-        }
-        chaosBlock.isToggled = flag1;
+        this.isToggled = Mathf.Abs(this.player.position.x - this.defaultPosition.x) < this.MaximumTriggerDistance.x
+            && Mathf.Abs(this.player.position.y - this.defaultPosition.y) < this.MaximumTriggerDistance.y;
         if (this.ShouldRayCheck && Physics.Linecast(this.defaultPosition, this.player.position))
             this.isToggled = false;
         if (!this.isChaotic)

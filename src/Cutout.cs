@@ -17,14 +17,7 @@ public class Cutout : MonoBehaviour
 
     public virtual void Update()
     {
-        Cutout cutout = this;
-        float num1 = this.amount;
-        int num2;
-        if (this.shouldShow)
-            num2 = 0;
-        else
-            num2 = 1;
-        cutout.amount = Mathf.MoveTowards(num1, (float) num2, Time.deltaTime * this.Speed);
+        this.amount = Mathf.MoveTowards(this.amount, this.shouldShow ? 0f : 1f, Time.deltaTime * this.Speed);
         this.renderer.material.SetFloat("_Cutoff", Mathf.Clamp01(this.amount - 0.1f));
         if (Cutout.playersFinished != this.requiredPlayers || Time.time <= Cutout.lastTime + 1f || this.shouldShow)
             return;

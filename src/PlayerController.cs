@@ -64,9 +64,7 @@ public class PlayerController : MonoBehaviour
         if (c.CompareTag("Finish"))
         {
             ++Cutout.playersFinished;
-            Cutout component1 = c.gameObject.GetComponent<Cutout>();
-            double num = (double) Time.time;
-            component1.SetLastTime((float) num);
+            c.gameObject.GetComponent<Cutout>().SetLastTime(Time.time);
             c.gameObject.GetComponent<Cutout>().shouldShow = false;
         }
         if (!c.CompareTag("Lever"))
