@@ -24,14 +24,14 @@ public class GameManager : MonoBehaviour
 
     public virtual void Awake()
     {
-        if ((UnityEngine.Object) GameManager.Instance() != (UnityEngine.Object) null)
+        if (GameManager.Instance() != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+            UnityEngine.Object.Destroy(this.gameObject);
         }
         else
         {
             GameManager.instance = this;
-            UnityEngine.Object.DontDestroyOnLoad((UnityEngine.Object) this.gameObject);
+            UnityEngine.Object.DontDestroyOnLoad(this.gameObject);
             this.Load();
         }
         this.audioSource = this.GetComponent<AudioSource>();
@@ -67,8 +67,7 @@ public class GameManager : MonoBehaviour
 
     public virtual void PlayAudio(string type)
     {
-        string str = type;
-        if (!(str == "Death"))
+        if (type != "Death")
             return;
         this.audioSource.PlayOneShot(this.Sounds[0]);
     }
@@ -84,7 +83,7 @@ public class GameManager : MonoBehaviour
 
     public virtual void Update()
     {
-        if ((UnityEngine.Object) GameManager.instance == (UnityEngine.Object) null)
+        if (GameManager.instance == null)
             GameManager.instance = this;
     }
 
@@ -96,13 +95,8 @@ public class GameManager : MonoBehaviour
             GUI.DrawTexture(new Rect(-2f, -2f, (float) (Screen.width + 2), (float) (Screen.height + 2)), (Texture) this.bg);
             GUI.color = new Color(1f, 1f, 1f, 1f - this.opacity);
         }
-        int num;
-        if (this.isPaused)
-            num = 0;
-        else
-            num = 1;
-        Time.timeScale = (float) num;
-        if ((UnityEngine.Object) this.Skin != (UnityEngine.Object) null)
+        Time.timeScale = this.isPaused ? 0f : 1f;
+        if (this.Skin != null)
             GUI.skin = this.Skin;
         if (Input.GetKeyDown(KeyCode.P))
             PlayerPrefs.DeleteAll();
